@@ -526,7 +526,7 @@ namespace TxtEncoding
 				byte byte3 = 0;
 				byte byte4 = 0;
 				//保存当前Seek位置
-				long origPos = stream.Seek(0, SeekOrigin.Begin);
+				long origPos = stream.Position;
 				stream.Seek(0, SeekOrigin.Begin);
 
 				int nByte = stream.ReadByte();
