@@ -3,7 +3,7 @@
 // parts' SQL as written, mapping only the few SQL Server/Access forms that they send.
 using System.Configuration;
 using System.Data;
-using System.Data.OleDb;
+using System.Data.Common;
 using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
@@ -44,7 +44,7 @@ namespace VELVOZO.DAL {
 			return ExecuteNonQuery(cmdType, cmdText, null);
 		}
 
-		public int ExecuteNonQuery(CommandType cmdType, string cmdText, OleDbParameter[] cmdParms) {
+		public int ExecuteNonQuery(CommandType cmdType, string cmdText, DbParameter[] cmdParms) {
 			SqliteCommand cmd = Command(cmdType, cmdText, cmdParms);
 			// A statement that SQLite needs no counterpart of maps to nothing.
 			return cmd.CommandText.Length == 0 ? 0 : cmd.ExecuteNonQuery();
@@ -64,14 +64,14 @@ namespace VELVOZO.DAL {
 			return new SqliteDataAdapter(Command(cmdType, cmdText, null));
 		}
 
-		private SqliteCommand Command(CommandType cmdType, string cmdText, OleDbParameter[] cmdParms) {
+		private SqliteCommand Command(CommandType cmdType, string cmdText, DbParameter[] cmdParms) {
 			if (conn.State != ConnectionState.Open) {
 				conn.Open();
 			}
 			SqliteCommand cmd = new SqliteCommand(ToSqlite(cmdText), conn);
 			cmd.CommandType = cmdType;
 			if (cmdParms != null) {
-				foreach (OleDbParameter parm in cmdParms) {
+				foreach (DbParameter parm in cmdParms) {
 					cmd.Parameters.AddWithValue(parm.ParameterName, parm.Value);
 				}
 			}
