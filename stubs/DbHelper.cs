@@ -37,7 +37,7 @@ namespace VELVOZO.DAL {
 		}
 
 		public IDataReader ExecuteReader(CommandType cmdType, string cmdText) {
-			return Command(cmdType, cmdText, null).ExecuteReader();
+			return Open(Command(cmdType, cmdText, null)).ExecuteReader();
 		}
 
 		public int ExecuteNonQuery(CommandType cmdType, string cmdText) {
@@ -45,14 +45,14 @@ namespace VELVOZO.DAL {
 		}
 
 		public int ExecuteNonQuery(CommandType cmdType, string cmdText, DbParameter[] cmdParms) {
-			SqliteCommand cmd = Command(cmdType, cmdText, cmdParms);
+			SqliteCommand cmd = Open(Command(cmdType, cmdText, cmdParms));
 			// A statement that SQLite needs no counterpart of maps to nothing.
 			return cmd.CommandText.Length == 0 ? 0 : cmd.ExecuteNonQuery();
 		}
 
 		// SQLite's integers come back as long, where SQL Server gives an int.
 		public object ExecuteScalar(CommandType cmdType, string cmdText) {
-			object value = Command(cmdType, cmdText, null).ExecuteScalar();
+			object value = Open(Command(cmdType, cmdText, null)).ExecuteScalar();
 			return value is long ? (object)(int)(long)value : value;
 		}
 
@@ -64,10 +64,16 @@ namespace VELVOZO.DAL {
 			return new SqliteDataAdapter(Command(cmdType, cmdText, null));
 		}
 
-		private SqliteCommand Command(CommandType cmdType, string cmdText, DbParameter[] cmdParms) {
+		// An adapter opens and closes the connection itself where it is closed; the other calls
+		// leave it open for CloseConnection.
+		private SqliteCommand Open(SqliteCommand cmd) {
 			if (conn.State != ConnectionState.Open) {
 				conn.Open();
 			}
+			return cmd;
+		}
+
+		private SqliteCommand Command(CommandType cmdType, string cmdText, DbParameter[] cmdParms) {
 			SqliteCommand cmd = new SqliteCommand(ToSqlite(cmdText), conn);
 			cmd.CommandType = cmdType;
 			if (cmdParms != null) {

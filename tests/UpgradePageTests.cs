@@ -68,23 +68,24 @@ public class UpgradePageTests {
 	[Fact]
 	public void VelvozoUpgradesOnlyA54Site() {
 		DbHelper db = SiteDb.Create();
-		var page = VelvozoPage();
-		Assert.True(page.submit.Enabled);
-		page.Submit_OnClick(page.submit, EventArgs.Empty);
-		Assert.True(page.over.Visible);
-		Assert.False(page.readme.Visible);
-		var configs = (List<List<object>>)Serialize.XmlDeserializeObject((byte[])db.ExecuteScalar(CommandType.Text, "select configs from velvozo_config"), typeof(List<List<object>>));
-		Assert.Equal(new object[] { "siteName", "pageSize", "sortTitleFormat", "contentTitleFormat" }, configs.Select(c => c[0]));
-		Assert.Equal("", configs[3][1]);
-
 		string ver = ConfigInfo.Ver;
-		ConfigInfo.Ver = "5.3";
 		try {
-			page = VelvozoPage();
+			ConfigInfo.Ver = "5.3";
+			var page = VelvozoPage();
 			Assert.False(page.submit.Enabled);
 			Assert.Equal("非5.4版不能升6.0版", page.submit.Text);
+
+			ConfigInfo.Ver = "5.4";
+			page = VelvozoPage();
+			Assert.True(page.submit.Enabled);
+			page.Submit_OnClick(page.submit, EventArgs.Empty);
+			Assert.True(page.over.Visible);
+			Assert.False(page.readme.Visible);
 		} finally {
 			ConfigInfo.Ver = ver;
 		}
+		var configs = (List<List<object>>)Serialize.XmlDeserializeObject((byte[])db.ExecuteScalar(CommandType.Text, "select configs from velvozo_config"), typeof(List<List<object>>));
+		Assert.Equal(new object[] { "siteName", "pageSize", "sortTitleFormat", "contentTitleFormat" }, configs.Select(c => c[0]));
+		Assert.Equal("", configs[3][1]);
 	}
 }
