@@ -6,9 +6,11 @@ public class ControlUtilityTests {
 	[Fact]
 	public void ListControlsSelectWholeCommaEntries() {
 		var cbl = new CheckBoxList();
-		cbl.Items.Add("a"); cbl.Items.Add("bc"); cbl.Items.Add("d");
+		cbl.Items.Add("a"); cbl.Items.Add("bc"); cbl.Items.Add("d"); cbl.Items.Add("e f-g.h");
 		ControlUtility.SetValue(cbl, "a,d");
 		Assert.Equal("a,d", ControlUtility.GetValue(cbl));
+		ControlUtility.SetValue(cbl, "a,e f-g.h");
+		Assert.Equal("a,e f-g.h", ControlUtility.GetValue(cbl));
 		ControlUtility.SetValue(cbl, "abc");
 		Assert.Equal("", ControlUtility.GetValue(cbl));
 	}

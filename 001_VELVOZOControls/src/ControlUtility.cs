@@ -210,9 +210,9 @@ namespace VELVOZO.Controls {
 		private static bool IsSubstring(string str, string sub) {
 			if (str.Length == 0 || sub.Length == 0)
 				return false;
-			// The entries around sub must match \w+ (letters, digits, underscore) for a match. Sub
-			// itself is escaped, so it may hold any characters.
-			return Regex.IsMatch(str, @"^(\w+,)*" + Regex.Escape(sub) + @"(,\w+)*$");
+			// The entries around sub may hold any characters but commas. Sub itself is escaped, so
+			// it may hold any characters.
+			return Regex.IsMatch(str, @"^([^,]*,)*" + Regex.Escape(sub) + @"(,[^,]*)*$");
 		}
 	}
 }
