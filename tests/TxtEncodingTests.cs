@@ -23,9 +23,12 @@ public class TxtEncodingTests {
 		File.WriteAllText(config, "<?xml version=\"1.0\" encoding=\"gb2312\"?><add key=\"charset\" value=\"gb2312\" />", Gb2312);
 		File.WriteAllText(inc, "<meta content=\"text/html; charset=gb2312\" />栏目", Gb2312);
 		File.WriteAllText(skipped, "未列出的目录", Gb2312);
+		string open = Path.Combine(site, "note.htm");
+		File.WriteAllText(open, "说明", Encoding.Unicode);
 
 		string cwd = Directory.GetCurrentDirectory();
 		Directory.SetCurrentDirectory(tool);
+		var held = new FileStream(open, FileMode.Open, FileAccess.Read, FileShare.Read);
 		try {
 			var form = new MainForm();
 			Assert.Equal("已成功转换 3 个文件为utf-8编码", FormHelper.Click(form, "Bt_convClick"));
@@ -42,6 +45,7 @@ public class TxtEncodingTests {
 			Assert.Equal((byte)'<', File.ReadAllBytes(page)[0]);
 			Assert.Equal("<meta charset=\"gb2312\" />首页", File.ReadAllText(page, Gb2312));
 		} finally {
+			held.Close();
 			Directory.SetCurrentDirectory(cwd);
 		}
 	}

@@ -20,7 +20,7 @@ namespace TxtEncoding
 		public static Encoding GetEncoding(String fileName,Encoding defaultEncoding)
 		{
 			// FileMode.Open throws if the file is missing.
-			FileStream fs=new FileStream(fileName,FileMode.Open);
+			FileStream fs=new FileStream(fileName,FileMode.Open,FileAccess.Read,FileShare.ReadWrite);
 			Encoding targetEncoding=GetEncoding(fs,defaultEncoding);
 			fs.Close();
 			return targetEncoding;
