@@ -19,7 +19,7 @@ static class FormHelper {
 		var timer = new Timer { Interval = 50 };
 		timer.Tick += (s, e) => {
 			foreach (Form f in Application.OpenForms)
-				if (f.GetType().Name == "MessageBoxForm") {
+				if (f.GetType().Name == "MessageBoxForm" && f.Visible) {
 					timer.Stop();
 					text = (string)f.GetType().GetField("msgbox_text", Private).GetValue(f);
 					f.Close();

@@ -23,6 +23,7 @@ public class UpgradeToolTests {
 		var form = new MainForm();
 		FormHelper.Field<TextBox>(form, "tb_path").Text = site;
 		Assert.Equal("模板、风格及语言包已成功升级", FormHelper.Click(form, "Bt_upgradeClick"));
+		Assert.Equal("模板、风格及语言包已成功升级", FormHelper.Click(form, "Bt_upgradeClick"));
 
 		byte[] saved = File.ReadAllBytes(show);
 		Assert.Equal(new byte[] { 0xEF, 0xBB, 0xBF }, new[] { saved[0], saved[1], saved[2] });
@@ -34,6 +35,8 @@ public class UpgradeToolTests {
 		Assert.Equal("图片", xd.SelectSingleNode("/languagePack/imglist.aspx/html_title_pic").InnerText);
 		Assert.Equal("推荐软件", xd.SelectSingleNode("/languagePack/membersoftadd.aspx/html_title").InnerText);
 		Assert.Equal("名称", xd.SelectSingleNode("/languagePack/membersoftadd.aspx/name").InnerText);
+		Assert.Equal(1, xd.SelectNodes("/languagePack/imglist.aspx/html_title_pic").Count);
+		Assert.Equal(2, xd.SelectNodes("/languagePack/membersoftadd.aspx/*").Count);
 		Assert.Equal("添加软件", xd.SelectSingleNode("/languagePack/admin_softadd.aspx/html_title").InnerText);
 	}
 

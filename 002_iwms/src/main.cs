@@ -154,10 +154,9 @@ namespace iwms模板升级
 			}
 			
 			// 模板
-			if (UpTemp)
+			if (UpTemp && Directory.Exists(tempPath))
 			{
-				// Only the top level of template is scanned. GetFiles throws if the folder is
-				// missing.
+				// Only the top level of template is scanned. A missing folder is skipped.
 				string[] tf = Directory.GetFiles(tempPath, "*.aspx");
 				for (int i = 0; i < tf.Length; i++)
 				{
@@ -346,8 +345,10 @@ namespace iwms模板升级
 			foreach (XmlNode ndc in nd_saa.ChildNodes)
 			{
 				// Each child is cloned because appending the node itself would move it out of the
-				// collection being iterated. The originals stay in place.
-				nd_msa.AppendChild(ndc.Clone());
+				// collection being iterated. The originals stay in place, and children that
+				// membersoftadd.aspx already has are not added again.
+				if (nd_msa[ndc.Name] == null)
+					nd_msa.AppendChild(ndc.Clone());
 			}
 			// Only the first html_title under membersoftadd.aspx is changed.
 			XmlNodeTextChange(xd, "/languagePack/membersoftadd.aspx/html_title", "推荐软件");
@@ -368,7 +369,8 @@ namespace iwms模板升级
 		void XmlAddNode(XmlDocument xd, string xpath, string name, string text)
 		{
 			XmlNode tnd = xd.SelectSingleNode(xpath);
-			if (tnd != null)
+			// A node that is already there is not added again.
+			if (tnd != null && tnd[name] == null)
 			{
 				XmlElement te = xd.CreateElement(name);
 				te.InnerText = text;
