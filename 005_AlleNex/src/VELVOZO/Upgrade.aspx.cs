@@ -70,7 +70,6 @@ namespace VELVOZO
             DataRow dr = ds.Tables[0].Rows[0];
             List<List<object>> configs = (List<List<object>>)VELVOZO.DAL.Serialize.XmlDeserializeObject((byte[])dr["configs"], typeof(List<List<object>>));
             List<object> lst = new List<object>();
-            lst = new List<object>();
             lst.Add("sortTitleFormat");
             lst.Add("");
             configs.Add(lst);
