@@ -328,8 +328,8 @@ namespace iwms模板升级
 			// 编码设置
 			if (xd.FirstChild.NodeType == XmlNodeType.XmlDeclaration)
 			{
-				XmlDeclaration ddle = (XmlDeclaration)xd.FirstChild;
-				ddle.Encoding = "utf-8";
+				XmlDeclaration declaration = (XmlDeclaration)xd.FirstChild;
+				declaration.Encoding = "utf-8";
 			}
 			
 			// 添加漏掉的节点
