@@ -127,7 +127,7 @@ namespace VELVOZO.Controls {
 					CheckBoxList cbl = (CheckBoxList) c;
 					// Every item is rewritten, so items absent from value end up unselected.
 					foreach (ListItem li in cbl.Items) {
-						if (IsSubstring(value, li.Value)) {
+						if (IsListEntry(value, li.Value)) {
 							li.Selected = true;
 						} else {
 							li.Selected = false;
@@ -148,7 +148,7 @@ namespace VELVOZO.Controls {
 				case "ListBox":
 					ListBox lb = (ListBox) c;
 					foreach (ListItem li in lb.Items) {
-						if (IsSubstring(value, li.Value)) {
+						if (IsListEntry(value, li.Value)) {
 							li.Selected = true;
 						} else {
 							li.Selected = false;
@@ -162,7 +162,7 @@ namespace VELVOZO.Controls {
 				case "RadioButtonList":
 					RadioButtonList rbl = (RadioButtonList) c;
 					foreach (ListItem li in rbl.Items) {
-						if (IsSubstring(value, li.Value)) {
+						if (IsListEntry(value, li.Value)) {
 							li.Selected = true;
 						} else {
 							li.Selected = false;
@@ -188,7 +188,7 @@ namespace VELVOZO.Controls {
 				case "HtmlSelect":
 					HtmlSelect hs = (HtmlSelect) c;
 					foreach (ListItem li in hs.Items) {
-						if (IsSubstring(value, li.Value)) {
+						if (IsListEntry(value, li.Value)) {
 							li.Selected = true;
 						} else {
 							li.Selected = false;
@@ -207,7 +207,7 @@ namespace VELVOZO.Controls {
 		/// with "bc" is true and "abc" with "bc" is false. An empty str or sub is always false, so
 		/// an empty value clears every list item.
 		/// </summary>
-		private static bool IsSubstring(string str, string sub) {
+		private static bool IsListEntry(string str, string sub) {
 			if (str.Length == 0 || sub.Length == 0)
 				return false;
 			// The entries around sub may hold any characters but commas. Sub itself is escaped, so
